@@ -26,7 +26,7 @@ public class DataManager : MonoBehaviour {
 	private InterstitialAd interstitial;
 	private string appVersion;
 	private Action cpsLoaded;
-	private string promotionsUrl = "http://promotions.example/cps/cpscontroller.php";
+	public string promotionsUrl = "http://promotions.example/cps/cpscontroller.php";
 	private string cpsLink;
 	private string cpsImageUrl;
 	private Texture2D cpsImage;
@@ -165,7 +165,7 @@ public class DataManager : MonoBehaviour {
 
 	}
 
-	void OnFocusChanged (bool focus) {
+	void OnApplicationFocus (bool focus) {
 		// A time scale of 0 freezes scaled time while focus is lost.
 		if (focus == false) {
 			Time.timeScale = 0;

@@ -697,6 +697,10 @@ public class S_GUIManager : MonoBehaviour
                     this.tx = -1;
                     this.ty = 0;
                     break;
+                case 4:
+                    tx = DataManager.player.X;
+                    ty = DataManager.player.Y;
+                    break;
                 case 5:
                     tx = DataManager.player.X + 1;
                     ty = DataManager.player.Y;
@@ -1057,6 +1061,7 @@ public class S_GUIManager : MonoBehaviour
     {
         if (DataManager.player.Music)
         {
+            fadeInSound = true;
         }
     }
 
@@ -1233,6 +1238,8 @@ public class S_GUIManager : MonoBehaviour
 
     public void OpenShop()
     {
+        HideMainMenu();
+        ShowShop();
     }
 
     public void Notify(string message)

@@ -188,6 +188,7 @@ public class S_GameHandler : MonoBehaviour {
 
 		DataManager.player.NumberOfDeaths++;
 		DataManager.player.Alive = false;
+		DataManager.player.CrashedForFirstTime = true;
 		DataManager.Save ();
 
 		if (DataManager.player.NumberOfDeaths >= 1) {
@@ -270,7 +271,7 @@ public class S_GameHandler : MonoBehaviour {
 
 	public void AddCoin ()
 	{
-
+		goldCollected++;
 	}
 		
 	public bool Ingame {

@@ -9,7 +9,7 @@ public class S_NetworkManager : MonoBehaviour
 { 
 	public static S_NetworkManager instance;
 
-	string url = "https://game-server.example/main";
+	public string url = "https://game-server.example/main";
 
 	private string user;
 	private string text;
