@@ -13,7 +13,7 @@ namespace UnityEngine {
 		static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds (10) };
 
 		public string error;
-		public byte[] bytes = new byte[0];
+		byte[] bytes = new byte[0];
 
 		public WWW (string url) : this (url, null, new Dictionary<string, string> ()) {
 		}

@@ -42,7 +42,6 @@ namespace UnityEngine {
 
 		public static void Frame (float dt) {
 			Time.frameCount++;
-			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
 			Time.realtimeSinceStartup += dt;
@@ -183,7 +182,6 @@ namespace UnityEngine {
 
 	public static class Time {
 		public static float deltaTime;
-		public static float unscaledDeltaTime;
 		public static float time;
 		public static float realtimeSinceStartup;
 		public static float timeScale = 1;
@@ -204,12 +202,10 @@ namespace UnityEngine {
 	public static class Screen {
 		public static int width = 1080;
 		public static int height = 1920;
-		public static bool fullScreen;
 
 		public static void SetResolution (int width, int height, bool fullscreen) {
 			Screen.width = width;
 			Screen.height = height;
-			fullScreen = fullscreen;
 			Debug.Log ("SetResolution: " + width + "x" + height);
 		}
 	}

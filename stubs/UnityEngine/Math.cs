@@ -10,10 +10,6 @@ namespace UnityEngine {
 			this.x = x;
 			this.y = y;
 		}
-
-		public override string ToString () {
-			return "(" + x.ToString ("F2") + ", " + y.ToString ("F2") + ")";
-		}
 	}
 
 	public struct Vector3 {
@@ -59,10 +55,6 @@ namespace UnityEngine {
 
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) {
 			return a + (b - a) * Mathf.Clamp01 (t);
-		}
-
-		public override string ToString () {
-			return "(" + x.ToString ("F2") + ", " + y.ToString ("F2") + ", " + z.ToString ("F2") + ")";
 		}
 	}
 
@@ -143,7 +135,6 @@ namespace UnityEngine {
 		public float r, g, b, a;
 
 		public static readonly Color white = new Color (1, 1, 1);
-		public static readonly Color black = new Color (0, 0, 0);
 
 		public Color (float r, float g, float b, float a = 1) {
 			this.r = r;

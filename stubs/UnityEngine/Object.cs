@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine {
 
-	public enum HideFlags { None, HideInHierarchy, HideAndDontSave = 61 }
+	public enum HideFlags { None }
 
 	public class SerializeField : Attribute {
 	}
@@ -92,10 +92,6 @@ namespace UnityEngine {
 		public static void Destroy (Object obj, float t = 0) {
 			Engine.DestroyLater (obj, t);
 		}
-
-		public override string ToString () {
-			return name;
-		}
 	}
 
 	public class GameObject : Object {
@@ -179,10 +175,6 @@ namespace UnityEngine {
 		public override string name {
 			get { return gameObject.name; }
 			set { gameObject.name = value; }
-		}
-
-		public string tag {
-			get { return gameObject.tag; }
 		}
 
 		public T GetComponent<T> () {
