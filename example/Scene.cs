@@ -354,7 +354,8 @@ public static class Scene {
 	}
 
 	static void PrintTexts (Transform parent) {
-		foreach (Transform child in EnumerateChildren (parent)) {
+		for (int i = 0; i < parent.childCount; i++) {
+			Transform child = parent.GetChild (i);
 			if (!child.gameObject.activeSelf)
 				continue;
 			if (child.GetComponent<Text> () && child.GetComponent<Text> ().text != "")
@@ -365,10 +366,5 @@ public static class Scene {
 				Console.WriteLine ("  " + child.name + ": [" + child.GetComponent<InputField> ().text + "]");
 			PrintTexts (child);
 		}
-	}
-
-	static IEnumerable<Transform> EnumerateChildren (Transform parent) {
-		for (int i = 0; i < parent.childCount; i++)
-			yield return parent.GetChild (i);
 	}
 }

@@ -5,11 +5,7 @@ using Xunit;
 
 // One test a job of ../shared/JOBS.md, played through the example's scene.
 public class JobTests {
-	const string Die = "click Tile1,wait 0.5,click MoveToField,wait 4.5";
-
-	static string[] Steps (string steps) {
-		return steps.Split (',');
-	}
+	static readonly string[] Die = { "click Tile1", "wait 0.5", "click MoveToField", "wait 4.5" };
 
 	[Fact]
 	public void Launch_WritesDefaultsAndShowsSoundMenu () {
@@ -115,7 +111,7 @@ public class JobTests {
 	[Fact]
 	public void Move_OntoDeadlyFieldKillsAndTakesPostMortem () {
 		using var game = Game.Ready ();
-		string screen = game.Play (Steps (Die + ",screen"));
+		string screen = game.Play (Die) + game.Screen ();
 		Assert.False (DataManager.player.Alive);
 		Assert.Equal (1, DataManager.player.NumberOfDeaths);
 		Assert.True (S_TornadoController.instance.tornado.activeSelf);
@@ -150,7 +146,7 @@ public class JobTests {
 	[Fact]
 	public void Retry_AfterDeathShowsAdAndPlacesAnew () {
 		using var game = Game.Ready ();
-		Assert.Contains ("Interstitial ad requested", game.Play (Steps (Die + ",click HidePost,wait 0.5")));
+		Assert.Contains ("Interstitial ad requested", game.Play (Die) + game.Play ("click HidePost", "wait 0.5"));
 		Assert.Contains ("Interstitial ad shown", game.Play ("click ReTry", "wait 4"));
 		Assert.True (DataManager.player.Alive);
 		Assert.Equal (1, DataManager.player.Score ());
@@ -204,7 +200,7 @@ public class JobTests {
 	[Fact]
 	public void MainMenuPlay_ScoreCountsOnceThePlayerHasDied () {
 		using var game = Game.Ready ();
-		game.Play (Steps (Die));
+		game.Play (Die);
 		S_GUIManager.instance.ShowMainMenu ();
 		Assert.Contains ("[Ingame]", game.Play ("wait 0.5", "click StartGame", "wait 1", "screen"));
 		Assert.InRange (S_GameHandler.instance.Score, 0.9f, 1.1f);
