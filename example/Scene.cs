@@ -364,6 +364,8 @@ public static class Scene {
 				Console.WriteLine ("  <" + child.name + ">" + (child.GetComponent<Image> () ? " " + child.GetComponent<Image> ().color : ""));
 			if (child.GetComponent<InputField> ())
 				Console.WriteLine ("  " + child.name + ": [" + child.GetComponent<InputField> ().text + "]");
+			if (!child.GetComponent<Button> () && child.GetComponent<Image> ()?.sprite)
+				Console.WriteLine ("  " + child.name + ": " + child.GetComponent<Image> ().sprite.texture.width + "x" + child.GetComponent<Image> ().sprite.texture.height);
 			PrintTexts (child);
 		}
 	}

@@ -9,7 +9,8 @@ public class S_GUIFadeInOut : MonoBehaviour {
 
 	void Awake()
 	{
-		shown = GetComponent<CanvasGroup> ().alpha > 0;
+		// A FadeIn that came while a parent was inactive stands.
+		shown = shown || GetComponent<CanvasGroup> ().alpha > 0;
 	}
 
 	// Fades on the timekeeper's unscaled time, so panels still fade while the game is paused.

@@ -169,6 +169,7 @@ public class S_GUIManager : MonoBehaviour
         DataManager.Save();
         yield return new WaitForSeconds(1f);
         ShowIngameCanvas();
+        S_GameHandler.instance.Ingame = true;
 
         if (DataManager.player.Alive)
         {
@@ -292,6 +293,7 @@ public class S_GUIManager : MonoBehaviour
 
     public void ReadCommentsAtYourField()
     {
+        targetField = S_Player.instance.CurrentField;
         ReadComments(S_Player.instance.CurrentField);
     }
 

@@ -87,7 +87,7 @@ public class S_NetworkManager : MonoBehaviour
 		Dictionary<string, string> postHeader = new Dictionary<string, string> ();
 		postHeader.Add ("Content-Type", "application/json");
 
-		WWW www = new WWW (url + "/_design/mp/_update/update-comment/", Encoding.ASCII.GetBytes (root.ToString ()), postHeader);
+		WWW www = new WWW (url + "/_design/mp/_update/update-comment/", Encoding.UTF8.GetBytes (root.ToString ()), postHeader);
 		yield return www;
 
 		S_GUIManager.instance.HideLoading ();

@@ -125,7 +125,8 @@ public class JobTests {
 	public void OwnField_ShowsWhispersAndSavedName () {
 		using var game = Game.Ready ();
 		DataManager.player.User = "sam";
-		string screen = game.Play ("click ShowPost", "wait 0.5", "screen");
+		Assert.Contains ("PostMortemTitle: You hear voices whispering", game.Play ("click ReadCommentsAtYourField", "wait 0.5", "screen"));
+		string screen = game.Play ("click HidePost", "wait 0.5", "click ShowPost", "wait 0.5", "screen");
 		Assert.Contains ("PostMortemTitle: You hear voices whispering", screen);
 		Assert.Contains ("Comment: \"safe here\"", screen);
 		Assert.Contains ("PostMortemName: [sam]", screen);
@@ -135,9 +136,9 @@ public class JobTests {
 	public void PostWhisper_StoredWithCoolOnSafeField () {
 		using var game = Game.Ready ();
 		S_GameHandler.instance.roadMap.SetPixel (100, 100, Color.white);
-		string screen = game.Play ("type WhisperText hello", "type WhisperName bob", "click PostComment", "wait 0.5", "screen");
+		string screen = game.Play ("type WhisperText héllo ünïcode", "type WhisperName bob", "click PostComment", "wait 0.5", "screen");
 		Assert.Contains ("Whisper posted successfully.", screen);
-		Assert.Contains ("\"username\":\"bob\",\"text\":\"hello\",\"field\":\"" + Game.Home + "\",\"cool\":\"1\"", game.Comments (Game.Home));
+		Assert.Contains ("\"username\":\"bob\",\"text\":\"héllo ünïcode\",\"field\":\"" + Game.Home + "\",\"cool\":\"1\"", game.Comments (Game.Home));
 		DataManager.Load ();
 		Assert.Equal ("bob", DataManager.player.User);
 	}
@@ -175,6 +176,7 @@ public class JobTests {
 		Assert.Contains ("time scale 0", screen);
 		screen = game.Play ("click ResumeGame", "wait 0.5", "screen");
 		Assert.DoesNotContain ("[Pause]", screen);
+		Assert.Contains ("[Ingame]", screen);
 		Assert.Contains ("time scale 1", screen);
 	}
 
@@ -251,8 +253,10 @@ public class JobTests {
 		DataManager.player.CrashedForFirstTime = true;
 		DataManager.player.ShowCps = false;
 		DataManager.Save ();
-		Assert.Contains ("[CrossPromo]", game.Start ().Play ("wait 3", "screen"));
-		Assert.Equal (64, S_GUIManager.instance.crossPromoCanvas.transform.GetChild (0).GetChild (0).GetComponent<UnityEngine.UI.Image> ().sprite.texture.width);
+		string screen = game.Start ().Play ("wait 3", "screen");
+		Assert.Contains ("[CrossPromo]", screen);
+		Assert.Contains ("PromoImage: 64x64", screen);
+		Assert.Equal (1, S_GUIManager.instance.crossPromoCanvas.transform.GetChild (0).GetComponent<UnityEngine.UI.CanvasGroup> ().alpha);
 		Assert.Contains ("OpenURL: https://store.example/promoted-game", game.Play ("click GoToCPS"));
 		Assert.DoesNotContain ("[CrossPromo]", game.Start ().Play ("wait 3", "screen"));
 	}
