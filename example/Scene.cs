@@ -360,12 +360,13 @@ public static class Scene {
 				continue;
 			if (child.GetComponent<Text> () && child.GetComponent<Text> ().text != "")
 				Console.WriteLine ("  " + child.name + ": " + child.GetComponent<Text> ().text);
+			Image image = child.GetComponent<Image> ();
 			if (child.GetComponent<Button> ())
-				Console.WriteLine ("  <" + child.name + ">" + (child.GetComponent<Image> () ? " " + child.GetComponent<Image> ().color : ""));
+				Console.WriteLine ("  <" + child.name + ">" + (image ? " " + image.color : ""));
+			else if (image?.sprite)
+				Console.WriteLine ("  " + child.name + ": " + image.sprite.texture.width + "x" + image.sprite.texture.height);
 			if (child.GetComponent<InputField> ())
 				Console.WriteLine ("  " + child.name + ": [" + child.GetComponent<InputField> ().text + "]");
-			if (!child.GetComponent<Button> () && child.GetComponent<Image> ()?.sprite)
-				Console.WriteLine ("  " + child.name + ": " + child.GetComponent<Image> ().sprite.texture.width + "x" + child.GetComponent<Image> ().sprite.texture.height);
 			PrintTexts (child);
 		}
 	}
