@@ -74,7 +74,7 @@ public class DataManager : MonoBehaviour {
 				Screen.SetResolution ((int)(1080 * ratio), 1080, true);
 			} else if (Screen.width > 1080 && Screen.height > 1920) {
 				Screen.SetResolution ((int)(480 * ratio), 480, true);
-			} else if (Screen.width > 720 || Screen.height > 1280) {
+			} else if (Screen.width > 1280 || Screen.height > 720) {
 				Screen.SetResolution ((int)(720 * ratio), 720, true);
 			} else {
 				Screen.SetResolution ((int)(480 * ratio), 480, true);
@@ -405,13 +405,14 @@ public class PlayerData	{
 
 	public void AddField (int field) {
 
-		// Duplicates are ignored, so adding 3, 5 and 3 gives 2. highScore is overwritten with that
-		// count.
+		// Duplicates are ignored, so adding 3, 5 and 3 gives 2. highScore keeps the best count.
 		if (!previousFields.Contains (field)) {
 			previousFields.Add (field);
 		}
 
-		highScore = previousFields.Count;
+		if (previousFields.Count > highScore) {
+			highScore = previousFields.Count;
+		}
 
 	}
 

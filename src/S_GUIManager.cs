@@ -426,7 +426,7 @@ public class S_GUIManager : MonoBehaviour
                         (GameObject) Instantiate(commentPrefab, scrollView.position, Quaternion.identity);
 
                     go_swarm.transform.SetParent(scrollView);
-                    go_swarm.GetComponent<Text>().text = data["rows"][i]["value"]["text"].ToString();
+                    go_swarm.GetComponent<Text>().text = data["rows"][i]["value"]["text"].Value;
                     string username = data["rows"][i]["value"]["username"].Value;
                     if (username != string.Empty)
                     {
@@ -483,7 +483,7 @@ public class S_GUIManager : MonoBehaviour
                     Quaternion.identity);
 
                 go_swarm.transform.SetParent(scrollViewPostMortem);
-                go_swarm.GetComponent<Text>().text = data["rows"][i]["value"]["text"].ToString();
+                go_swarm.GetComponent<Text>().text = data["rows"][i]["value"]["text"].Value;
                 string username = data["rows"][i]["value"]["username"].Value;
                 if (username != string.Empty)
                 {
@@ -959,7 +959,7 @@ public class S_GUIManager : MonoBehaviour
         {
             scrollViewPMSetup = true;
             scrollViewPostMortem.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, height2 - 300);
-            scrollViewPostMortem.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollView.GetComponent<RectTransform>().sizeDelta.x, height2 + 300);
+            scrollViewPostMortem.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollViewPostMortem.GetComponent<RectTransform>().sizeDelta.x, height2 + 300);
         }
 
         if (DataManager.player.Alive)
@@ -1203,6 +1203,8 @@ public class S_GUIManager : MonoBehaviour
         screenShotCamera.targetTexture = null;
 
         byte[] dataToSave = virtualPhoto.EncodeToPNG();
+        Destroy(tempRT);
+        Destroy(virtualPhoto);
 
         string destination = System.IO.Path.Combine(Application.persistentDataPath, "shadow_flight.png");
         System.IO.File.WriteAllBytes(destination, dataToSave);

@@ -80,7 +80,7 @@ public class JobTests {
 		game.Post (Game.North, "", "second", "0");
 		game.Start ().Play (Game.FirstRun);
 		game.Play (Game.Tutorial);
-		Assert.Matches ("\"first\"\\s+Author: -ann\\s+Comment: \"second\"\\s+Author: -Anon", game.Play ("click Tile1", "wait 0.5", "screen"));
+		Assert.Matches ("Comment: first\\s+Author: -ann\\s+Comment: second\\s+Author: -Anon", game.Play ("click Tile1", "wait 0.5", "screen"));
 	}
 
 	[Fact]
@@ -128,7 +128,7 @@ public class JobTests {
 		Assert.Contains ("PostMortemTitle: You hear voices whispering", game.Play ("click ReadCommentsAtYourField", "wait 0.5", "screen"));
 		string screen = game.Play ("click HidePost", "wait 0.5", "click ShowPost", "wait 0.5", "screen");
 		Assert.Contains ("PostMortemTitle: You hear voices whispering", screen);
-		Assert.Contains ("Comment: \"safe here\"", screen);
+		Assert.Contains ("Comment: safe here", screen);
 		Assert.Contains ("PostMortemName: [sam]", screen);
 	}
 

@@ -18,6 +18,8 @@ public class RuleTests {
 		data.X = 7;
 		data.Restart ();
 		Assert.Equal ((0, 0, true, 2f), (data.Score (), data.X, data.Alive, data.HighScore));
+		data.AddField (9);
+		Assert.Equal (2f, data.HighScore);
 	}
 
 	[Fact]
@@ -46,9 +48,9 @@ public class RuleTests {
 		game.Post (1023 + 1023 * 1024, "ann", "corner", "0");
 		game.Post (0, "ann", "origin", "0");
 		DataManager.player.X = DataManager.player.Y = 0;
-		Assert.Contains ("\"corner\"", game.Play ("click Tile6", "wait 0.5", "screen", "click HidePrevious", "wait 0.5"));
+		Assert.Contains ("Comment: corner", game.Play ("click Tile6", "wait 0.5", "screen", "click HidePrevious", "wait 0.5"));
 		DataManager.player.X = DataManager.player.Y = 1023;
-		Assert.Contains ("\"origin\"", game.Play ("click Tile2", "wait 0.5", "screen", "click HidePrevious", "wait 0.5"));
+		Assert.Contains ("Comment: origin", game.Play ("click Tile2", "wait 0.5", "screen", "click HidePrevious", "wait 0.5"));
 		Assert.Matches ("No souls have gone this far.\\s+Author: -Dust God", game.Play ("click Tile1", "wait 0.5", "screen"));
 	}
 
