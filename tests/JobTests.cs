@@ -3,7 +3,7 @@ using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
-// One test a job of ../shared/JOBS.md, played through the example's scene.
+// One test for each thing the game offers, played through the example's scene.
 public class JobTests {
 	static readonly string[] Die = { "click Tile1", "wait 0.5", "click MoveToField", "wait 4.5" };
 
@@ -143,7 +143,7 @@ public class JobTests {
 		Assert.Equal ("bob", DataManager.player.User);
 	}
 
-	// Also the ads of job 23: a death asks for one, the retry shows it.
+	// Also the interstitial ads: a death asks for one, the retry shows it.
 	[Fact]
 	public void Retry_AfterDeathShowsAdAndPlacesAnew () {
 		using var game = Game.Ready ();
