@@ -102,7 +102,7 @@ public class S_GUIManager : MonoBehaviour
                 GameObject gameO = (GameObject) thing;
                 if (gameO.hideFlags == HideFlags.None)
                 {
-                    targetObjs.Add((GameObject) thing);
+                    targetObjs.Add(gameO);
                 }
             }
         }
@@ -422,31 +422,31 @@ public class S_GUIManager : MonoBehaviour
             {
                 for (int i = data["rows"].Count - 1; i >= 0; i--)
                 {
-                    GameObject go_swarm =
+                    GameObject comment =
                         (GameObject) Instantiate(commentPrefab, scrollView.position, Quaternion.identity);
 
-                    go_swarm.transform.SetParent(scrollView);
-                    go_swarm.GetComponent<Text>().text = data["rows"][i]["value"]["text"].Value;
+                    comment.transform.SetParent(scrollView);
+                    comment.GetComponent<Text>().text = data["rows"][i]["value"]["text"].Value;
                     string username = data["rows"][i]["value"]["username"].Value;
                     if (username != string.Empty)
                     {
-                        go_swarm.transform.GetChild(0).GetComponent<Text>().text = "-" + username;
+                        comment.transform.GetChild(0).GetComponent<Text>().text = "-" + username;
                     }
                     else
                     {
-                        go_swarm.transform.GetChild(0).GetComponent<Text>().text = "-Anon";
+                        comment.transform.GetChild(0).GetComponent<Text>().text = "-Anon";
                     }
 
-                    go_swarm.transform.localScale = Vector3.one;
+                    comment.transform.localScale = Vector3.one;
                 }
             }
             else
             {
-                GameObject go_swarm = (GameObject) Instantiate(commentPrefab, scrollView.position, Quaternion.identity);
-                go_swarm.transform.SetParent(scrollView);
-                go_swarm.GetComponent<Text>().text = "No souls have gone this far.";
-                go_swarm.transform.GetChild(0).GetComponent<Text>().text = "-Dust God";
-                go_swarm.transform.localScale = Vector3.one;
+                GameObject comment = (GameObject) Instantiate(commentPrefab, scrollView.position, Quaternion.identity);
+                comment.transform.SetParent(scrollView);
+                comment.GetComponent<Text>().text = "No souls have gone this far.";
+                comment.transform.GetChild(0).GetComponent<Text>().text = "-Dust God";
+                comment.transform.localScale = Vector3.one;
             }
             ShowPreviousComments();
             HideFields();
@@ -479,32 +479,32 @@ public class S_GUIManager : MonoBehaviour
         {
             for (int i = data["rows"].Count - 1; i >= 0; i--)
             {
-                GameObject go_swarm = (GameObject) Instantiate(commentPrefab, scrollViewPostMortem.position,
+                GameObject comment = (GameObject) Instantiate(commentPrefab, scrollViewPostMortem.position,
                     Quaternion.identity);
 
-                go_swarm.transform.SetParent(scrollViewPostMortem);
-                go_swarm.GetComponent<Text>().text = data["rows"][i]["value"]["text"].Value;
+                comment.transform.SetParent(scrollViewPostMortem);
+                comment.GetComponent<Text>().text = data["rows"][i]["value"]["text"].Value;
                 string username = data["rows"][i]["value"]["username"].Value;
                 if (username != string.Empty)
                 {
-                    go_swarm.transform.GetChild(0).GetComponent<Text>().text = "-" + username;
+                    comment.transform.GetChild(0).GetComponent<Text>().text = "-" + username;
                 }
                 else
                 {
-                    go_swarm.transform.GetChild(0).GetComponent<Text>().text = "-Anon";
+                    comment.transform.GetChild(0).GetComponent<Text>().text = "-Anon";
                 }
 
-                go_swarm.transform.localScale = Vector3.one;
+                comment.transform.localScale = Vector3.one;
             }
         }
         else
         {
-            GameObject go_swarm = (GameObject) Instantiate(commentPrefab, scrollViewPostMortem.position,
+            GameObject comment = (GameObject) Instantiate(commentPrefab, scrollViewPostMortem.position,
                 Quaternion.identity);
-            go_swarm.transform.SetParent(scrollViewPostMortem);
-            go_swarm.GetComponent<Text>().text = "No souls have gone this far.";
-            go_swarm.transform.GetChild(0).GetComponent<Text>().text = "-Dust God";
-            go_swarm.transform.localScale = Vector3.one;
+            comment.transform.SetParent(scrollViewPostMortem);
+            comment.GetComponent<Text>().text = "No souls have gone this far.";
+            comment.transform.GetChild(0).GetComponent<Text>().text = "-Dust God";
+            comment.transform.localScale = Vector3.one;
         }
         postMortemCanvas.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = title;
         postMortemCanvas.transform.GetChild(0).GetChild(6).GetChild(0).GetComponent<Text>().text = closeButtonText;

@@ -206,8 +206,8 @@ public class S_GameHandler : MonoBehaviour {
 	{
 		ingame = false;
 
-		GameObject[] srf = GameObject.FindGameObjectsWithTag ("SFX");
-		foreach (GameObject go in srf)
+		GameObject[] effects = GameObject.FindGameObjectsWithTag ("SFX");
+		foreach (GameObject go in effects)
 		{
 			Destroy (go);
 		}
